@@ -321,7 +321,7 @@ namespace DravaFen
             if (dataSetTitle == null || dataSetTitle.Length == 0)
             {
                 dataSetTitle = "";
-                slash = baseViewFileName.LastIndexOf('\\');
+                slash = baseViewFileName.LastIndexOfAny(new Char[] { '\\', '/' });
                 if (slash > 0)
                 {
                     dataSetTitle = baseViewFileName.Substring(slash + 1);

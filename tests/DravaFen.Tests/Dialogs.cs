@@ -14,6 +14,7 @@ namespace DravaFen.Tests
     {
         public readonly List<string> Seen = new List<string>();
         private readonly Queue<Action<Form>> answers;
+        /// <summary>Answered dialogs still on screen; a dialog shown again is answered again.</summary>
         private readonly HashSet<Form> answered = new HashSet<Form>();
         private readonly Timer timer = new Timer { Interval = 100 };
 
@@ -26,6 +27,7 @@ namespace DravaFen.Tests
 
         private void AnswerOpenDialog()
         {
+            answered.RemoveWhere(f => !f.Visible);
             Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible && !answered.Contains(f));
             if (form == null)
                 return;

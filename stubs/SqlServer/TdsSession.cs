@@ -45,7 +45,7 @@ namespace SqlServer
                     {
                         case PreLogin: WritePreLogin(reply); break;
                         case Login7: WriteLogin(reply, message); break;
-                        case SqlBatch: RunBatch(reply, Encoding.Unicode.GetString(message, SkipHeaders(message), message.Length - SkipHeaders(message))); break;
+                        case SqlBatch: RunBatch(reply, message); break;
                         case Rpc: RunRpc(reply, message); break;
                         case TransactionManager: RunTransaction(reply, message); break;
                         case Attention: WriteDone(reply, 0xFD, DoneAttention, 0, 0); break;
@@ -202,8 +202,10 @@ namespace SqlServer
             new MySqlCommand(sql, connection).ExecuteNonQuery();
         }
 
-        private void RunBatch(BinaryWriter reply, string batch)
+        private void RunBatch(BinaryWriter reply, byte[] message)
         {
+            int offset = SkipHeaders(message);
+            string batch = Encoding.Unicode.GetString(message, offset, message.Length - offset);
             Console.WriteLine("Batch: " + batch);
             RunStatements(reply, batch, new List<MySqlParameter>(), 0xFD);
             if (reply.BaseStream.Length == 0)
@@ -246,16 +248,7 @@ namespace SqlServer
         /// </summary>
         private bool RunStatements(BinaryWriter reply, string batch, List<MySqlParameter> parameters, byte doneToken)
         {
-            List<string> statements;
-            try
-            {
-                statements = TSql.Translate(batch);
-            }
-            catch (ArgumentException e)
-            {
-                statements = new List<string>();
-                WriteError(reply, e.Message, 102, 15);
-            }
+            List<string> statements = TSql.Translate(batch);
             for (int s = 0; s < statements.Count; s++)
             {
                 ushort more = doneToken == 0xFD && s == statements.Count - 1 ? (ushort)0 : DoneMore;

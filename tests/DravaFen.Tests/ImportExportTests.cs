@@ -10,9 +10,9 @@ namespace DravaFen.Tests
     {
         private const string Header = "InventoryID,LotNumber,Variety,QuantityOnHand,Cost,MarketPrice,Species,TestDate,Purity,Germination,OverridePLS,ReceivedDate\n";
 
-        private static string WriteFile(string name, string text)
+        private static string WriteFile(string extension, string text)
         {
-            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + name);
+            string path = TestDatabase.NewFile(extension);
             File.WriteAllText(path, text);
             return path;
         }
@@ -94,7 +94,7 @@ namespace DravaFen.Tests
         {
             TestDatabase.UseNew();
             SeedInventory();
-            string csv = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".csv");
+            string csv = TestDatabase.NewFile(".csv");
             using (ImportExportForm form = new ImportExportForm())
             using (Dialogs dialogs = new Dialogs(Dialogs.File(csv), Dialogs.Press(DialogResult.OK)))
             {
@@ -114,7 +114,7 @@ namespace DravaFen.Tests
         {
             TestDatabase.UseNew();
             SeedInventory();
-            string xml = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
+            string xml = TestDatabase.NewFile(".xml");
             using (new Dialogs(Dialogs.File(xml), Dialogs.Press(DialogResult.OK)))
                 new Exporter().ExportInventory();
             string text = File.ReadAllText(xml);
@@ -154,7 +154,7 @@ namespace DravaFen.Tests
         {
             TestDatabase.UseNew();
             SeedOrders();
-            string csv = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".csv");
+            string csv = TestDatabase.NewFile(".csv");
             using (ImportExportForm form = new ImportExportForm())
             using (new Dialogs(Dialogs.Dates(new DateTime(2024, 1, 1), new DateTime(2024, 3, 1)), Dialogs.File(csv)))
             {

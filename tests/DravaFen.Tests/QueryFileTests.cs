@@ -23,11 +23,6 @@ namespace DravaFen.Tests
             return path;
         }
 
-        private static string NewFile(string extension)
-        {
-            return Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + extension);
-        }
-
         private static Action<Form>[] OrdersAnswers(string output)
         {
             return new[] { Dialogs.Input("North"), Dialogs.Dates(new DateTime(2024, 1, 1), new DateTime(2024, 3, 1)), Dialogs.File(output) };
@@ -37,7 +32,7 @@ namespace DravaFen.Tests
         public void ExportQueryFileResultsFillsTheTokensAndWritesTheRows()
         {
             string query = WriteQuery("Orders.sql", OrdersQuery);
-            string csv = NewFile(".csv");
+            string csv = TestDatabase.NewFile(".csv");
             using (Dialogs dialogs = new Dialogs(OrdersAnswers(csv)))
             {
                 Assert.Equal(csv, Exporter.ExportQueryFileResults(query));
@@ -50,7 +45,7 @@ namespace DravaFen.Tests
         public void ExportQueryFileResultsFindsTheSqlFileAndSaysWhenNothingIsFound()
         {
             string query = WriteQuery("Orders.sql", OrdersQuery);
-            string xml = NewFile(".xml");
+            string xml = TestDatabase.NewFile(".xml");
             using (new Dialogs(OrdersAnswers(xml)))
                 Exporter.ExportQueryFileResults("Reports/Orders");
             string text = File.ReadAllText(xml);
@@ -69,7 +64,7 @@ namespace DravaFen.Tests
         public void SelectedAndTestedQueryFilesAreAskedForInTheOpenDialog()
         {
             string query = WriteQuery("Projects.sql", "SELECT ProjectName FROM Orders ORDER BY OrderID");
-            string first = NewFile(".csv"), second = NewFile(".csv"), third = NewFile(".csv");
+            string first = TestDatabase.NewFile(".csv"), second = TestDatabase.NewFile(".csv"), third = TestDatabase.NewFile(".csv");
             using (new Dialogs(Dialogs.File(first)))
                 Assert.Equal(first, Exporter.ExportSelectedQueryFileResults(query));
             using (Dialogs dialogs = new Dialogs(Dialogs.File(query), Dialogs.File(second)))
@@ -86,7 +81,7 @@ namespace DravaFen.Tests
         public void ReportExportsFromTheReportsFolderOrSaysItIsNotFound()
         {
             WriteQuery("Orders.sql", OrdersQuery);
-            string csv = NewFile(".csv");
+            string csv = TestDatabase.NewFile(".csv");
             using (new Dialogs(OrdersAnswers(csv)))
                 new Report("Orders.sql");
             Assert.Equal("OrderID,ProjectName,\n1,North,\n", File.ReadAllText(csv));

@@ -1,4 +1,6 @@
+using System;
 using System.Data.SqlClient;
+using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Win32;
@@ -29,6 +31,12 @@ namespace DravaFen.Tests
                 connection.Open();
                 new SqlCommand(sql, connection).ExecuteNonQuery();
             }
+        }
+
+        /// <summary>A path in the temporary folder that no file has yet.</summary>
+        public static string NewFile(string extension)
+        {
+            return Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + extension);
         }
 
         public static CalreTraDataClassesDataContext Context()

@@ -174,13 +174,14 @@ namespace SqlServer
             int offset = SkipHeaders(message);
             ushort request = BitConverter.ToUInt16(message, offset);
             byte[] none = { 0 };
+            if (request == 5)
+                transaction++;
             byte[] descriptor = new[] { (byte)8 }.Concat(BitConverter.GetBytes(transaction)).ToArray();
             switch (request)
             {
                 case 5:
                     Execute("BEGIN");
-                    transaction++;
-                    WriteEnvChange(reply, 8, new[] { (byte)8 }.Concat(BitConverter.GetBytes(transaction)).ToArray(), none);
+                    WriteEnvChange(reply, 8, descriptor, none);
                     break;
                 case 7:
                     Execute("COMMIT");

@@ -54,8 +54,8 @@ namespace DravaFen
         }
 
         /// <summary>
-        /// Entry point. A bag weight of zero or less falls back to 50 lb. The bag weight passed in,
-        /// not the adjusted BagWeight field, is what goes on to the per-tag exporters.
+        /// Entry point. A bag weight of zero or less falls back to 50 lb. That bag weight, not the
+        /// BagWeight field adjusted below, is what goes on to the per-tag exporters.
         /// </summary>
         public bool ExportTags(int orderID, int packageNumber, double bagWeight = 50, string outputFileName = "", bool T168 = false)
         {
@@ -63,7 +63,7 @@ namespace DravaFen
             if (bagWeight > 0)
                 BagWeight = bagWeight;
             else
-                BagWeight = 50;
+                BagWeight = bagWeight = 50;
 
             // Loads the order and sets PackageCount, ItemsInPackage and TotalBulkPounds, which the
             // branches below depend on.

@@ -58,6 +58,10 @@ namespace DravaFen.Tests
             Assert.Equal(new object[] { "Drava Seed", "1 Mill Rd", "Suite 2", "Fenton, MT 59000", "555-0100", "drava.example" }, Row(tag, 9).Take(6));
 
             Assert.Equal(30.0, Open("Mix_EX.xlsx").Cells["D2"].Value);
+
+            // A bag weight of zero falls back to 50 lb.
+            Assert.True(new TagExporter().ExportTags(1, 1, 0, "Zero.xlsx"));
+            Assert.Equal(new object[] { 50.0, 30.0 }, new[] { "Zero.xlsx", "Zero_EX.xlsx" }.Select(name => Open(name).Cells["D2"].Value));
         }
 
         private static object[] Row(ExcelWorksheet sheet, int row)
@@ -76,6 +80,9 @@ namespace DravaFen.Tests
                 new[] { "A1", "B1", "C1", "D1", "A2", "B2", "C2", "D2", "A3", "B3", "C3", "D3" }.Select(address => tag.Cells[address].Value));
             Assert.Equal(new object[] { 0.5, 2.0, 0.2, 93.0, 1.3, "1/2/2024", "None found", "MT", "Drava Seed" },
                 new[] { "B4", "D4", "B5", "D5", "B6", "D6", "B7", "D7", "A8" }.Select(address => tag.Cells[address].Value));
+
+            Assert.True(new TagExporter().ExportTags(1, 2, 0, "Zero2.xlsx"));
+            Assert.Equal(20.0, Open("Zero2.xlsx").Cells["D2"].Value);
         }
 
         [Fact]

@@ -47,7 +47,7 @@ namespace DravaFen.Tests
         /// <summary>Clicks one of the Import / Export window's buttons, as a user would.</summary>
         public static void Click(ImportExportForm form, string button)
         {
-            ((Button)typeof(ImportExportForm).GetField(button, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).PerformClick();
+            Control<Button>(form, button).PerformClick();
         }
 
         public static T Control<T>(ImportExportForm form, string name)

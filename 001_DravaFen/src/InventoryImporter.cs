@@ -142,10 +142,7 @@ namespace DravaFen
 
                                             if (inventory == null)
                                             {
-                                                // This is a prefix match, not equality: a field of
-                                                // "A12" also matches a stored "A123", and whichever
-                                                // row the query returns first is used.
-                                                inventory = dataContext.Inventories.FirstOrDefault(inv => inv.LotNumber.StartsWith(lotNumber));
+                                                inventory = dataContext.Inventories.FirstOrDefault(inv => inv.LotNumber == lotNumber);
                                             }
                                             else
                                             {

@@ -61,11 +61,12 @@ namespace DravaFen.Tests
                 + "INSERT INTO Inventory (LotNumber, VarietyID, TestID, QuantityOnHand, Cost, ReceivedDate) VALUES (N'OLD', 1, 1, 3, 1, {ts '2024-01-01 00:00:00'}), (N'L500', 1, 1, 4, 2, {ts '2024-01-01 00:00:00'})");
             string csv = WriteFile(".csv", "InventoryID,LotNumber,QuantityOnHand,Cost,Purity,MarketPrice,Variety\n"
                 + "1,NEW-NAME,7,,abc,4.5,Unknown\n"
-                + ",L5,12,x,,,\n");
+                + ",L500,12,x,,,\n"
+                + ",L50,9,,,,\n");
             using (Dialogs dialogs = new Dialogs(Dialogs.Press(DialogResult.No), Dialogs.Press(DialogResult.OK)))
             {
                 InventoryImporter.ImportInventoryUsingCsvReader(csv);
-                Assert.Equal("Import Complete! Added 0 inventory items and 0 varieties!", dialogs.Seen.Last());
+                Assert.Equal("Import Complete! Added 1 inventory items and 0 varieties!", dialogs.Seen.Last());
             }
             using (CalreTraDataClassesDataContext context = TestDatabase.Context())
             {
@@ -78,6 +79,7 @@ namespace DravaFen.Tests
                 Inventory byLotNumber = context.Inventories.Single(i => i.LotNumber == "L500");
                 Assert.Equal(12, byLotNumber.QuantityOnHand);
                 Assert.Equal(2, byLotNumber.Cost);
+                Assert.Equal(9, context.Inventories.Single(i => i.LotNumber == "L50").QuantityOnHand);
                 Assert.Equal(1, context.Varieties.Count());
             }
         }

@@ -83,13 +83,13 @@ namespace DravaFen
             if (Settings.CurrentOutputFolder.Length == 0)
                 Settings.CurrentOutputFolder = System.Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
 
-            // Package number 0 means every package. Each package from 1 to PackageCount gets its
-            // own sheet, and the first failure stops the loop.
+            // Package number 0 means every package. Each package number in the order gets its own
+            // sheet, and the first failure stops the loop.
             if (T168)
             {
                 if (packageNumber == 0)
                 {
-                    for (int i = 1; i <= PackageCount; i++)
+                    foreach (int i in order.OrderItems.Select(item => item.PackageNumber).Distinct())
                     {
                         if (!ExportT168(orderID, i, ""))
                         {
@@ -240,7 +240,7 @@ namespace DravaFen
                         // description falls back to species plus variety, then to the variety
                         // name, then to "Variety <id>". A description of 1 or 2 characters is
                         // kept.
-                        if (species.Length < 3)
+                        if (species == null || species.Length < 3)
                         {
                             if (species == null || species.Length < 1)
                             {
@@ -262,21 +262,19 @@ namespace DravaFen
                         ReplaceFieldWithDouble("<<PLA" + counter.ToString() + ">>", pla, sheet);
                         ReplaceFieldWithString("<<LotNr" + counter.ToString() + ">>", lotNr, sheet);
                     }
-                    // An item's own blend name wins, and the last one seen overrides earlier ones.
-                    // Otherwise the first packaged item supplies "<project>-<package>", and the
-                    // project name is the last resort.
-                    if (item.BlendName != null && item.BlendName.Length > 0)
+                    // Within the selected package, an item's own blend name wins, and the last one
+                    // seen overrides earlier ones. Otherwise the package's first item supplies
+                    // "<project>-<package>", and the project name is the last resort.
+                    if (SelectedPackage == item.PackageNumber && item.BlendName != null && item.BlendName.Length > 0)
                         BlendName = item.BlendName;
-                    else if (BlendName.Length == 0 && item.PackageNumber > 0)
+                    else if (BlendName.Length == 0 && SelectedPackage == item.PackageNumber && item.PackageNumber > 0)
                         BlendName = order.ProjectName + "-" + item.PackageNumber.ToString();
-                    if (BlendName.Length == 0 && order.ProjectName != null && order.ProjectName.Length > 0)
-                        BlendName = order.ProjectName;
-
-                    // Only the first replacement of each placeholder takes effect, because a
-                    // replaced cell no longer holds the placeholder text.
-                    ReplaceFieldWithString("<<MixName>>", BlendName, sheet);
-                    ReplaceFieldWithString("<<BlendName>>", BlendName, sheet);
                 }
+                if (BlendName.Length == 0 && order.ProjectName != null && order.ProjectName.Length > 0)
+                    BlendName = order.ProjectName;
+
+                ReplaceFieldWithString("<<MixName>>", BlendName, sheet);
+                ReplaceFieldWithString("<<BlendName>>", BlendName, sheet);
                 ReplaceFieldWithString("<<ProjectNumber>>", order.ProjectNumber, sheet);
                 ReplaceFieldWithString("<<ProjectName>>", order.ProjectName, sheet);
                 ReplaceFieldWithString("<<BlendName>>", order.ProjectName, sheet);
@@ -311,8 +309,9 @@ namespace DravaFen
         }
 
         /// <summary>
-        /// Builds the blended bag tag for one package. Weights from 0 to 50 lb, exclusive, mark the
-        /// partial bag, which is labelled with that weight and saved under ExtraTagFileName.
+        /// Builds the blended bag tag for one package. A weight equal to the ExtraBagWeight that
+        /// ExportTags works out marks the partial bag, which is labelled with that weight and saved
+        /// under ExtraTagFileName.
         /// </summary>
         public bool ExportOrderItemBagTag(int orderID, int packageNumber, double bagWeight = 50, string outputFileName = "")
         {
@@ -396,7 +395,7 @@ namespace DravaFen
                         itemCounter++;
 
                         string species = item.Description;
-                        if (species.Length < 3)
+                        if (species == null || species.Length < 3)
                         {
                             if (species == null || species.Length < 1)
                             {
@@ -442,9 +441,9 @@ namespace DravaFen
                 ReplaceFieldWithDouble("<<Weed>>", WeedSeed, sheet);
                 ReplaceFieldWithDouble("<<Inert>>", InertMatter, sheet);
 
-                // A weight below 50 comes from the partial-bag call and is printed as given.
-                // Otherwise the package weight, capped at the total bulk, is printed.
-                if (bagWeight > 0 && bagWeight < 50)
+                // The partial-bag weight is printed as given. Otherwise the package weight, capped
+                // at the total bulk, is printed.
+                if (bagWeight > 0 && bagWeight == ExtraBagWeight)
                 {
                     ReplaceFieldWithDouble("<<Weight>>", bagWeight, sheet);
                 }
@@ -453,7 +452,7 @@ namespace DravaFen
 
                 ReplaceFieldContaining("<<", "", sheet);
 
-                if (bagWeight > 0 && bagWeight < 50)
+                if (bagWeight > 0 && bagWeight == ExtraBagWeight)
                 {
                     OutputTagFile(ExtraTagFileName, LaunchExcel, package);
                 }
@@ -637,8 +636,8 @@ namespace DravaFen
 
         /// <summary>
         /// Loads the order and computes the package totals and blended test values into fields.
-        /// Order 0 is rejected. A repeat call with the same order and the same current
-        /// SelectedPackage returns the cached values without querying again.
+        /// Order 0 is rejected. A repeat call with the same order and the same requested package,
+        /// which SelectedPackage still names, returns the cached values without querying again.
         /// </summary>
         public bool GetOrderInformation(int _OrderID = 0, int _SelectedPackage = 0)
         {
@@ -646,12 +645,13 @@ namespace DravaFen
                 return false;
 
             OrderId = _OrderID;
-            if (DBOrderID == _OrderID && DBSelectedPackage == SelectedPackage)
+            if (DBOrderID == _OrderID && DBSelectedPackage == _SelectedPackage && DBSelectedPackage == SelectedPackage)
                 return true;
 
             DBOrderID = 0;
             DBSelectedPackage = 0;
             ItemsInPackage = 0;
+            ItemCount = 0;
             MinPackage = 0;
             MaxPackage = 0;
             PackageCount = 0;
@@ -712,11 +712,12 @@ namespace DravaFen
                     ItemCount = ItemCount;
                 ItemCount++;
             }
-            // A single-package order is always read as package 1, whatever number was requested.
-            // Its totals then cover the whole order.
-            if (PackageCount == 1 && SelectedPackage != 1)
+            // A single-package order is always read as its one package, whatever number was
+            // requested. Its totals then cover the whole order.
+            if (PackageCount == 1 && SelectedPackage != MinPackage)
             {
-                SelectedPackage = 1;
+                SelectedPackage = MinPackage;
+                ItemsInPackage = ItemCount;
             }
             if (PackageCount == 1)
                 PackageCount = PackageCount;

@@ -75,11 +75,13 @@ namespace DravaFen
 				Varieties v ON Inventory.VarietyID = v.VarietyID INNER JOIN Tests ON Inventory.TestID = Tests.TestID
 				WHERE(NOT(v.Name IS NULL) AND Inventory.QuantityOnHand > 0.0)";
 
-            SqlConnection myConnection = new SqlConnection(ConnectionString);
-            myConnection.Open();
-            SqlDataAdapter myCommand = new SqlDataAdapter(new SqlCommand(query, myConnection));
             DataSet dataSet = new DataSet("ExportedInventory");
-            myCommand.Fill(dataSet);
+            using (SqlConnection myConnection = new SqlConnection(ConnectionString))
+            {
+                myConnection.Open();
+                SqlDataAdapter myCommand = new SqlDataAdapter(new SqlCommand(query, myConnection));
+                myCommand.Fill(dataSet);
+            }
 
             int count = 0;
             foreach (DataTable table in dataSet.Tables)
@@ -123,7 +125,7 @@ namespace DravaFen
                                 string fieldValue = row[column].ToString();
                                 if (column.DataType == typeof(String))
                                 {
-                                    fieldValue = "\"" + fieldValue + "\"";
+                                    fieldValue = "\"" + fieldValue.Replace("\"", "\"\"") + "\"";
                                 }
                                 if (column.DataType == typeof(DateTime))
                                 {
@@ -218,6 +220,10 @@ namespace DravaFen
                         else if (pieces[p-1].EndsWith("<=") || pieces[p-1].EndsWith("<"))
                         {
                             pieces[p] = "{ts '" + end + '\'' + extra;
+                        }
+                        else
+                        {
+                            pieces[p] = "{" + pieces[p];
                         }
                     }
                 }
@@ -371,11 +377,13 @@ namespace DravaFen
                 return "";
             }
 
-            SqlConnection myConnection = new SqlConnection(ConnectionString);
-            myConnection.Open();
-            SqlDataAdapter myCommand = new SqlDataAdapter(new SqlCommand(processedQuery, myConnection));
             DataSet dataSet = new DataSet(dataSetTitle);
-            myCommand.Fill(dataSet);
+            using (SqlConnection myConnection = new SqlConnection(ConnectionString))
+            {
+                myConnection.Open();
+                SqlDataAdapter myCommand = new SqlDataAdapter(new SqlCommand(processedQuery, myConnection));
+                myCommand.Fill(dataSet);
+            }
 
             return ExportDataSet(dataSet, dataTitle);
         }
@@ -454,7 +462,7 @@ namespace DravaFen
                 }
                 return saveFileDialog.FileName;
             }
-            return "null";
+            return null;
         }
     }
 }

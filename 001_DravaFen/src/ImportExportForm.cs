@@ -37,12 +37,16 @@ namespace DravaFen
             // The view is dropped and recreated before every export, so it always has the columns
             // in CreateInventoryView. The two scripts run as separate commands because CREATE VIEW
             // must be the first statement in its batch.
-            SqlConnection connection = new SqlConnection(Settings.ConnectionString);
-            connection.Open();
-            SqlCommand cmd = new SqlCommand(SeedManSqlScripts.DeleteExistingInventoryView, connection);
-            cmd.ExecuteNonQuery();
-            cmd.CommandText = SeedManSqlScripts.CreateInventoryView;
-            cmd.ExecuteNonQuery();
+            using (SqlConnection connection = new SqlConnection(Settings.ConnectionString))
+            {
+                connection.Open();
+                using (SqlCommand cmd = new SqlCommand(SeedManSqlScripts.DeleteExistingInventoryView, connection))
+                {
+                    cmd.ExecuteNonQuery();
+                    cmd.CommandText = SeedManSqlScripts.CreateInventoryView;
+                    cmd.ExecuteNonQuery();
+                }
+            }
 
             progressBar1.Value = 0;
             statusLabel.Text = "Exporting inventory...";

@@ -39,6 +39,13 @@ namespace DravaFen.Tests
                 Assert.Equal(new[] { "Input Query Parameter", "Date Range", "Found 1 Orders Items" }, dialogs.Seen);
             }
             Assert.Equal("OrderID,ProjectName,\n1,North,\n", File.ReadAllText(csv));
+
+            // A date that no comparison precedes is kept as written.
+            query = WriteQuery("OnDate.sql", "SELECT OrderID FROM Orders WHERE OrderDate = {ts '2023-02-01 00:00:00'}");
+            csv = TestDatabase.NewFile(".csv");
+            using (new Dialogs(Dialogs.Dates(new DateTime(2024, 1, 1), new DateTime(2024, 3, 1)), Dialogs.File(csv)))
+                Assert.Equal(csv, Exporter.ExportQueryFileResults(query));
+            Assert.Equal("OrderID,\n3,\n", File.ReadAllText(csv));
         }
 
         [Fact]
@@ -88,7 +95,7 @@ namespace DravaFen.Tests
 
             using (Dialogs dialogs = new Dialogs(Dialogs.Press(DialogResult.OK)))
             {
-                new Report("Missing.sql");
+                new Report("Missing.sql").PrintReport("Office");
                 Assert.StartsWith("Report file not found: ", dialogs.Seen.Single());
             }
         }

@@ -89,6 +89,11 @@ namespace DravaFen
                 return;
             }
 
+            if (this.reportDoc == null)
+            {
+                return;
+            }
+
             PrinterSettings printerSettings = new PrinterSettings();
             printerSettings.PrinterName = printerName;
 
@@ -104,11 +109,13 @@ namespace DravaFen
                 return;
             }
 
-            ReportViewForm reportViewForm = new ReportViewForm();
-            reportViewForm.crystalReportViewer.ReportSource = this.reportDoc;
-            reportViewForm.crystalReportViewer.Refresh();
+            using (ReportViewForm reportViewForm = new ReportViewForm())
+            {
+                reportViewForm.crystalReportViewer.ReportSource = this.reportDoc;
+                reportViewForm.crystalReportViewer.Refresh();
 
-            reportViewForm.ShowDialog();
+                reportViewForm.ShowDialog();
+            }
         }
 
         public bool SelectPrinter(string printerName)
@@ -130,11 +137,18 @@ namespace DravaFen
             {
                 if (parameter.Name == "StartDate")
                 {
-                    dateRange.ShowDialog();
+                    if (dateRange.DialogResult == DialogResult.None)
+                    {
+                        dateRange.ShowDialog();
+                    }
                     this.reportDoc.SetParameterValue("StartDate", dateRange.dateTimePickerStart.Value);
                 }
                 if (parameter.Name == "EndDate")
                 {
+                    if (dateRange.DialogResult == DialogResult.None)
+                    {
+                        dateRange.ShowDialog();
+                    }
                     this.reportDoc.SetParameterValue("EndDate", dateRange.endDateTimePicker.Value);
                 }
             

@@ -157,11 +157,19 @@ namespace DravaFen
 
             ServiceController controller = new ServiceController("MSSQLSERVER");
 
-            ServiceControllerStatus status = controller.Status;
+            ServiceControllerStatus status = ServiceControllerStatus.Stopped;
+            try
+            {
+                status = controller.Status;
+            }
+            catch (InvalidOperationException)
+            {
+                // There is no such service on this machine, so it is reported as not running.
+            }
 
             TimeSpan timeout = TimeSpan.FromSeconds(60);
 
-            if (controller.Status == ServiceControllerStatus.Running)
+            if (status == ServiceControllerStatus.Running)
             {
                 ServerStatus = "Running";
                 return true;

@@ -16,7 +16,8 @@ namespace PriceList
             get
             {
                 // ServerStatus is set only on success, so the service check runs on each call
-                // until it once reports Running. After that the service is never checked again.
+                // until it once reports Running or finds no local service. After that the service
+                // is never checked again.
                 if (ServerStatus.Length == 0 && CheckSQLServerStatus() == false)
                     return null;
                 else
@@ -51,7 +52,17 @@ namespace PriceList
         {
             ServiceController sc = new ServiceController("MSSQLSERVER");
             // The status is read again each time Status is used.
-            sc.Status.ToString();
+            try
+            {
+                sc.Status.ToString();
+            }
+            catch (InvalidOperationException)
+            {
+                // No local default instance: the server is on another machine or is a named
+                // instance, and the connection itself shows whether it is reachable.
+                ServerStatus = "Remote";
+                return true;
+            }
             TimeSpan timeout = TimeSpan.FromSeconds(60);
             if (sc.Status == ServiceControllerStatus.Running)
             {

@@ -164,8 +164,6 @@ namespace DravaFen
 
 		private decimal _PLS;
 
-		private decimal _Area;
-
 		private string _Description;
 
 		private string _BlendName;
@@ -262,19 +260,6 @@ namespace DravaFen
 			set
 			{
 				this._PLS = value;
-			}
-		}
-
-		[global::System.Data.Linq.Mapping.ColumnAttribute(Storage="_Area", DbType="Decimal(18,2) NOT NULL")]
-		public decimal Area
-		{
-			get
-			{
-				return this._Area;
-			}
-			set
-			{
-				this._Area = value;
 			}
 		}
 

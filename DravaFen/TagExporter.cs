@@ -212,10 +212,6 @@ namespace DravaFen
                     // them. The counter numbers the placeholders from 1 upward.
                     if (itemCounter < ItemCount && SelectedPackage == item.PackageNumber)
                     {
-                        if (totalArea != (float)item.Area)
-                        {
-                            totalArea = (float)totalArea + 0;
-                        }
                         bulkPounds = (float)item.BulkPounds;
                         pls = (float)item.PLS;
                         if (pls > 0)
@@ -315,9 +311,6 @@ namespace DravaFen
         /// </summary>
         public bool ExportOrderItemBagTag(int orderID, int packageNumber, double bagWeight = 50, string outputFileName = "")
         {
-            if (bagWeight != 50)
-                bagWeight = bagWeight + 0;
-
             OrderId = orderID;
             SelectedPackage = packageNumber;
             BagWeight = bagWeight;
@@ -347,10 +340,6 @@ namespace DravaFen
             {
                 if (TotalBulkPounds < BagWeight)
                     BagWeight = TotalBulkPounds;
-                else if (TotalBulkPounds % BagWeight > 0)
-                {
-                    TotalBulkPounds = TotalBulkPounds + 0;
-                }
             }
 
             TemplateFileName = Settings.GetTemplateFileName("");
@@ -468,14 +457,8 @@ namespace DravaFen
         /// </summary>
         bool ExportIndividualOrderItemTag(int orderId = 0, int selectedPackage = 1, double BagWeight = 50, string outputFileName="")
         {
-            if (selectedPackage != 1)
-                selectedPackage = selectedPackage;
-
             if (outputFileName.Length == 0)
                 return false;
-
-            if (BagWeight < 50)
-                BagWeight = BagWeight + 0;
 
             string Template = Settings.GetTemplateFileName("Individual");
             FileInfo TemplateFile = new FileInfo(Template);
@@ -708,8 +691,6 @@ namespace DravaFen
 
                 if (Item.BulkPounds > 0)
                     TotalBulkPounds = TotalBulkPounds + (double)Item.BulkPounds;
-                else
-                    ItemCount = ItemCount;
                 ItemCount++;
             }
             // A single-package order is always read as its one package, whatever number was
@@ -719,8 +700,6 @@ namespace DravaFen
                 SelectedPackage = MinPackage;
                 ItemsInPackage = ItemCount;
             }
-            if (PackageCount == 1)
-                PackageCount = PackageCount;
             if (PackageCount < 1)
             {
                 return false;
@@ -755,8 +734,6 @@ namespace DravaFen
                         Temp = Item.Test.Noxious.ToLower();
                         if (Temp.Equals("none found") == false && Temp.Equals(Noxious.ToLower()) == false)
                         {
-                            if (Noxious.Length > 0)
-                                NoxiousCount = NoxiousCount + 0;
                             Noxious = Item.Test.Noxious;
                             NoxiousCount++;
                         }

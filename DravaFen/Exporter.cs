@@ -191,7 +191,6 @@ namespace DravaFen
                 }
                 else
                 {
-                    extra = "";
                     continue;
                 }
                 

@@ -137,7 +137,7 @@ namespace DravaFen
                                             // Progress advances only on rows with a LotNumber. For
                                             // example, with 201 lines (a header plus 200 rows),
                                             // the 101st lot reports (int)(100 / 201 * 100) = 49.
-                                            int progress = (int)((((float)(originalRowsProcessed++)) / ((float)numRows)) * 100.0f);
+                                            int progress = (int)((float)originalRowsProcessed++ / numRows * 100.0f);
                                             ReportProgress?.Invoke(progress, "Importing lot number: " + lotNumber);
 
                                             if (inventory == null)

@@ -33,8 +33,6 @@ namespace DravaFen
                 return;
             }
 
-            string name = Path.GetFileName(fileName);
-
             if (File.Exists(fileName) == false)
             {
                 string current = Directory.GetCurrentDirectory() + "\\";

@@ -19,8 +19,7 @@ namespace DravaFen
 
         private void crystalReportViewer_Load(object sender, EventArgs e)
         {
-            int format = (int)ViewerExportFormats.RptFormat;
-            crystalReportViewer.AllowedExportFormats = format;
+            crystalReportViewer.AllowedExportFormats = (int)ViewerExportFormats.RptFormat;
         }
 
 

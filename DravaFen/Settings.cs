@@ -167,8 +167,6 @@ namespace DravaFen
                 // There is no such service on this machine, so it is reported as not running.
             }
 
-            TimeSpan timeout = TimeSpan.FromSeconds(60);
-
             if (status == ServiceControllerStatus.Running)
             {
                 ServerStatus = "Running";
@@ -222,11 +220,6 @@ namespace DravaFen
 
         public static string GetTemplateFileName(string TemplateType = "")
         {
-            string local = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-
-
-            local += "\\CalreTra";
-
             string templateFileName = "";
 
             // Get the user-selected template folder

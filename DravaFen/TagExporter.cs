@@ -163,8 +163,7 @@ namespace DravaFen
 
             TemplateFileName = Settings.GetTemplateFileName("T168");
 
-            ExcelPackage package = new ExcelPackage(new FileInfo(TemplateFileName));
-            using (package)
+            using (ExcelPackage package = new ExcelPackage(new FileInfo(TemplateFileName)))
             {
                 ExcelWorksheet sheet = package.Workbook.Worksheets[1];
 
@@ -202,7 +201,7 @@ namespace DravaFen
                 // The area is floored at 0.1 so the per-area rates below never divide by zero.
                 totalArea = (float)order.Area;
                 if (totalArea < .1)
-                    totalArea = (float).1;
+                    totalArea = 0.1f;
                 ReplaceFieldWithDouble("<<Acres>>", totalArea, sheet);
                 ReplaceFieldWithString("<<FullReturnAddress>>", ReturnAddress, sheet);
                 int itemCounter = 0;
@@ -278,9 +277,9 @@ namespace DravaFen
                 ReplaceFieldWithString("<<ProjectLocation>>", order.ProjectName, sheet);
 
                 // Calculate the totals
-                totalBulk = (float)Math.Round((double)(totalBulk), 2);
-                totalPls = (float)Math.Round((double)(totalPls), 2);
-                totalPla = (float)Math.Round((double)(totalPla), 2);
+                totalBulk = (float)Math.Round(totalBulk, 2);
+                totalPls = (float)Math.Round(totalPls, 2);
+                totalPla = (float)Math.Round(totalPla, 2);
 
                 ReplaceFieldWithDouble("<<TotPLSLbs>>", totalPls, sheet);
                 ReplaceFieldWithDouble("<<BulkRate>>", totalArea > 0 ? totalBulk / totalArea : totalBulk, sheet);
@@ -288,7 +287,7 @@ namespace DravaFen
                 ReplaceFieldWithDouble("<<TotalPLA>>", totalPla, sheet);
                 // The mix's PLS is total pure pounds over total bulk pounds. For example, 40 PLS
                 // lb in 50 bulk lb gives 0.8.
-                ReplaceFieldWithDouble("<<PLSofMix>>", (double)(totalPls / totalBulk), sheet);
+                ReplaceFieldWithDouble("<<PLSofMix>>", totalPls / totalBulk, sheet);
                 // Delete Extra Rows
                 if (maxFieldCount > ItemsInPackage && Row > 0)
                 {
@@ -344,8 +343,7 @@ namespace DravaFen
 
             TemplateFileName = Settings.GetTemplateFileName("");
 
-            ExcelPackage package = new ExcelPackage(new FileInfo(TemplateFileName));
-            using (package)
+            using (ExcelPackage package = new ExcelPackage(new FileInfo(TemplateFileName)))
             {
                 ExcelWorksheet sheet = package.Workbook.Worksheets[1];
                 int maxFieldCount = GetFieldCount("<<Species", sheet);
@@ -517,30 +515,26 @@ namespace DravaFen
             using (ExcelPackage package = new ExcelPackage(TemplateFile))
             {
                 ExcelWorksheet sheet = package.Workbook.Worksheets[1];
+                ReplaceFieldWithDouble("<<Weight>>", bagWeight, sheet);
+                ReplaceFieldWithString("<<LotNumber>>", specificInventory.LotNumber, sheet);
+                ReplaceFieldWithString("<<Species>>", specificInventory.Variety.Species, sheet);
+                ReplaceFieldWithString("<<Variety>>", specificInventory.Variety.Variety1, sheet);
+                if (specificTest != null)
                 {
-                    {
-                        ReplaceFieldWithDouble("<<Weight>>", bagWeight, sheet);
-                        ReplaceFieldWithString("<<LotNumber>>", specificInventory.LotNumber, sheet);
-                        ReplaceFieldWithString("<<Species>>", specificInventory.Variety.Species, sheet);
-                        ReplaceFieldWithString("<<Variety>>", specificInventory.Variety.Variety1, sheet);
-                        if (specificTest != null)
-                        {
-                            ReplaceFieldWithDouble("<<PureSeed>>", (double)specificTest.Purity.Value, sheet);
-                            ReplaceFieldWithString("<<TestDate>>", specificTest.TestDate.Value.ToString("d"), sheet);
-                            ReplaceFieldWithDouble("<<OtherCrop>>", (double)specificTest.OtherCrop.Value, sheet);
-                            ReplaceFieldWithDouble("<<Germination>>", (double)specificTest.Germination.Value, sheet);
-                            ReplaceFieldWithDouble("<<Weed>>", (double)specificTest.Weeds.Value, sheet);
-                            ReplaceFieldWithDouble("<<HardSeed>>", (double)specificTest.HardSeed.Value, sheet);
-                            ReplaceFieldWithDouble("<<Inert>>", (double)specificTest.Inert.Value, sheet);
-                            ReplaceFieldWithDouble("<<TotalViable>>", (double)specificTest.TotalViable.Value, sheet);
-                            ReplaceFieldWithString("<<Noxious>>", specificTest.Noxious, sheet);
-                            ReplaceFieldWithString("<<Origin>>", specificInventory.Origin, sheet);
-                        }
-
-                        InsertReturnAddress(sheet);
-                        ReplaceFieldContaining("<<", "", sheet);
-                    }
+                    ReplaceFieldWithDouble("<<PureSeed>>", (double)specificTest.Purity.Value, sheet);
+                    ReplaceFieldWithString("<<TestDate>>", specificTest.TestDate.Value.ToString("d"), sheet);
+                    ReplaceFieldWithDouble("<<OtherCrop>>", (double)specificTest.OtherCrop.Value, sheet);
+                    ReplaceFieldWithDouble("<<Germination>>", (double)specificTest.Germination.Value, sheet);
+                    ReplaceFieldWithDouble("<<Weed>>", (double)specificTest.Weeds.Value, sheet);
+                    ReplaceFieldWithDouble("<<HardSeed>>", (double)specificTest.HardSeed.Value, sheet);
+                    ReplaceFieldWithDouble("<<Inert>>", (double)specificTest.Inert.Value, sheet);
+                    ReplaceFieldWithDouble("<<TotalViable>>", (double)specificTest.TotalViable.Value, sheet);
+                    ReplaceFieldWithString("<<Noxious>>", specificTest.Noxious, sheet);
+                    ReplaceFieldWithString("<<Origin>>", specificInventory.Origin, sheet);
                 }
+
+                InsertReturnAddress(sheet);
+                ReplaceFieldContaining("<<", "", sheet);
                 return OutputTagFile(outputFileName, Settings.LaunchExcel, package);
             }
         }
@@ -773,8 +767,7 @@ namespace DravaFen
             seller = dataContext.Companies.First();
             if (seller != null)
             {
-                string Address = seller.Name + " of " + seller.Address1 + " " + seller.Address2 + " " + seller.City + ", " + seller.State + " " + seller.Zip;
-                ReturnAddress = Address;
+                ReturnAddress = seller.Name + " of " + seller.Address1 + " " + seller.Address2 + " " + seller.City + ", " + seller.State + " " + seller.Zip;
 
                 SellerName = seller.Name;
                 ReturnAddress1 = seller.Address1;

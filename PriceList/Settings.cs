@@ -63,7 +63,6 @@ namespace PriceList
                 ServerStatus = "Remote";
                 return true;
             }
-            TimeSpan timeout = TimeSpan.FromSeconds(60);
             if (sc.Status == ServiceControllerStatus.Running)
             {
                 ServerStatus = "Running";
@@ -71,9 +70,6 @@ namespace PriceList
             }
             else
             {
-                sc.Status.ToString();
-                sc.Status.ToString();
-                sc.Status.ToString();
                 MessageBox.Show("The SQL Server MSSQLSERVER is not running. Please start it!", "Server Error", MessageBoxButtons.OK);
                 return false;
             }

@@ -79,8 +79,8 @@ namespace DravaFen
             using (SqlConnection myConnection = new SqlConnection(ConnectionString))
             {
                 myConnection.Open();
-                SqlDataAdapter myCommand = new SqlDataAdapter(new SqlCommand(query, myConnection));
-                myCommand.Fill(dataSet);
+                SqlDataAdapter adapter = new SqlDataAdapter(new SqlCommand(query, myConnection));
+                adapter.Fill(dataSet);
             }
 
             int count = 0;
@@ -312,13 +312,13 @@ namespace DravaFen
             string query = "";
 
             string baseViewFileName = queryFileName;
-            int slash = baseViewFileName.IndexOf('.');
+            int pos = baseViewFileName.IndexOf('.');
 
             if (!baseViewFileName.Contains(".sql"))
             {
-                if (slash > 0)
+                if (pos > 0)
                 {
-                    baseViewFileName = baseViewFileName.Remove(slash);
+                    baseViewFileName = baseViewFileName.Remove(pos);
                 }
                 baseViewFileName = baseViewFileName + ".sql";
             }
@@ -326,14 +326,14 @@ namespace DravaFen
             if (dataSetTitle == null || dataSetTitle.Length == 0)
             {
                 dataSetTitle = "";
-                slash = baseViewFileName.LastIndexOfAny(new Char[] { '\\', '/' });
-                if (slash > 0)
+                pos = baseViewFileName.LastIndexOfAny(new Char[] { '\\', '/' });
+                if (pos > 0)
                 {
-                    dataSetTitle = baseViewFileName.Substring(slash + 1);
-                    slash = dataSetTitle.IndexOf('.');
-                    if (slash > 0)
+                    dataSetTitle = baseViewFileName.Substring(pos + 1);
+                    pos = dataSetTitle.IndexOf('.');
+                    if (pos > 0)
                     {
-                        dataSetTitle = dataSetTitle.Remove(slash);
+                        dataSetTitle = dataSetTitle.Remove(pos);
                     }
                 }
                 if (dataSetTitle.Length == 0)
@@ -380,8 +380,8 @@ namespace DravaFen
             using (SqlConnection myConnection = new SqlConnection(ConnectionString))
             {
                 myConnection.Open();
-                SqlDataAdapter myCommand = new SqlDataAdapter(new SqlCommand(processedQuery, myConnection));
-                myCommand.Fill(dataSet);
+                SqlDataAdapter adapter = new SqlDataAdapter(new SqlCommand(processedQuery, myConnection));
+                adapter.Fill(dataSet);
             }
 
             return ExportDataSet(dataSet, dataTitle);

@@ -161,13 +161,13 @@ namespace DravaFen
             return true;
 		}
 
-        public bool SetParameterValue(string parameterName, string paramaterValue)
+        public bool SetParameterValue(string parameterName, string parameterValue)
         {
             foreach (ParameterField param in reportDoc.ParameterFields)
             {
                 if (param.Name == parameterName)
                 {
-                    this.reportDoc.SetParameterValue(parameterName, paramaterValue);
+                    this.reportDoc.SetParameterValue(parameterName, parameterValue);
                     return true;
                 }
             }            

@@ -220,49 +220,47 @@ namespace DravaFen
 
         public static string GetTemplateFileName(string TemplateType = "")
         {
-            string templateFileName = "";
-
             // Get the user-selected template folder
-            templateFileName = Settings.TemplateFolder;
+            string templateFolder = Settings.TemplateFolder;
 
-            if (templateFileName.Length == 0)
+            if (templateFolder.Length == 0)
             {
                 return "";
             }
 
-            if (!System.IO.Directory.Exists(templateFileName))
+            if (!System.IO.Directory.Exists(templateFolder))
             {
-                System.IO.Directory.CreateDirectory(templateFileName);
+                System.IO.Directory.CreateDirectory(templateFolder);
             }
 
                 //  Make standard templates if they're not there
-                string mixedTemplate = templateFileName + "\\MixedTag.xlsx";
+                string mixedTemplate = templateFolder + "\\MixedTag.xlsx";
                 if (!System.IO.File.Exists(mixedTemplate))
                 {
-                    string modele = System.IO.Directory.GetCurrentDirectory() + "\\MixedTag.xlsx";
-                    if (System.IO.File.Exists(modele))
+                    string standardTemplate = System.IO.Directory.GetCurrentDirectory() + "\\MixedTag.xlsx";
+                    if (System.IO.File.Exists(standardTemplate))
                     {
-                        System.IO.File.Copy(modele, mixedTemplate);
+                        System.IO.File.Copy(standardTemplate, mixedTemplate);
                     }
                 }
 
-                string individualTemplate = templateFileName + "\\IndividualTag.xlsx";
+                string individualTemplate = templateFolder + "\\IndividualTag.xlsx";
                 if (!System.IO.File.Exists(individualTemplate))
                 {
-                    string modele = System.IO.Directory.GetCurrentDirectory() + "\\IndividualTag.xlsx";
-                    if (System.IO.File.Exists(modele))
+                    string standardTemplate = System.IO.Directory.GetCurrentDirectory() + "\\IndividualTag.xlsx";
+                    if (System.IO.File.Exists(standardTemplate))
                     {
-                        System.IO.File.Copy(modele, individualTemplate);
+                        System.IO.File.Copy(standardTemplate, individualTemplate);
                     }
                 }
 
-                string t168Template = templateFileName + "\\T168Template.xlsx";
+                string t168Template = templateFolder + "\\T168Template.xlsx";
                 if (!System.IO.File.Exists(t168Template))
                 {
-                    string modele = System.IO.Directory.GetCurrentDirectory() + "\\T168Template.xlsx";
-                    if (System.IO.File.Exists(modele))
+                    string standardTemplate = System.IO.Directory.GetCurrentDirectory() + "\\T168Template.xlsx";
+                    if (System.IO.File.Exists(standardTemplate))
                     {
-                        System.IO.File.Copy(modele, t168Template);
+                        System.IO.File.Copy(standardTemplate, t168Template);
                     }
                 }
 

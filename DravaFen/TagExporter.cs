@@ -35,7 +35,7 @@ namespace DravaFen
         private string BlendName = "";
         private string Noxious = "";
         private string Origin = "";
-        private string Temp = "";
+        private string ItemNoxious = "";
         CalreTraDataClassesDataContext dataContext;
         Order order;
         private string databaseConnectionString = "";
@@ -560,23 +560,23 @@ namespace DravaFen
         /// </summary>
         bool OutputTagFile(string FileName, bool LaunchExcel, ExcelPackage package)
         {
-            string TempFileName = FileName;
+            string OutputPath = FileName;
             // A bare file name is placed in the current output folder, which defaults to the
             // desktop when unset.
-            if (Path.GetDirectoryName(TempFileName).Length == 0)
+            if (Path.GetDirectoryName(OutputPath).Length == 0)
             {
                 if (Settings.CurrentOutputFolder.Length == 0)
                     Settings.CurrentOutputFolder = System.Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
-                TempFileName = Settings.CurrentOutputFolder + "\\" + TempFileName;
+                OutputPath = Settings.CurrentOutputFolder + "\\" + OutputPath;
             }
-            FileInfo TempFileInfo = new FileInfo(TempFileName);
+            FileInfo OutputFile = new FileInfo(OutputPath);
             // The existing file is deleted first so the save replaces it. Deletion usually fails
             // when the file is open in the spreadsheet application, and then nothing is saved.
-            if (TempFileInfo.Exists)
+            if (OutputFile.Exists)
             {
                 try
                 {
-                    TempFileInfo.Delete();
+                    OutputFile.Delete();
                 }
                 catch (Exception)
                 {
@@ -585,13 +585,13 @@ namespace DravaFen
                 }
             }
 
-            package.SaveAs(TempFileInfo);
+            package.SaveAs(OutputFile);
 
             if (LaunchExcel)
             {
                 // The path is quoted so that spaces in folder names reach the program as one
                 // argument.
-                string strFileName = "\"" + TempFileInfo.FullName + "\"";
+                string strFileName = "\"" + OutputFile.FullName + "\"";
                 Process Launcher = new Process();
                 Launcher.StartInfo = new ProcessStartInfo("excel.exe", strFileName);
                 try
@@ -600,13 +600,13 @@ namespace DravaFen
                 }
                 catch
                 {
-                    MessageBox.Show("Error opening file: " + TempFileInfo.FullName);
+                    MessageBox.Show("Error opening file: " + OutputFile.FullName);
                     return false;
                 }
             }
             else
             {
-                MessageBox.Show("Saved File " + TempFileInfo.FullName);
+                MessageBox.Show("Saved File " + OutputFile.FullName);
             }
             return true;
         }
@@ -640,7 +640,7 @@ namespace DravaFen
             OtherCrop = 0;
             WeedSeed = 0;
             Origin = "";
-            Temp = "";
+            ItemNoxious = "";
             // Package numbers of 0 or less select package 1.
             if (_SelectedPackage > 0)
                 SelectedPackage = _SelectedPackage;
@@ -725,8 +725,8 @@ namespace DravaFen
                     // noxious findings, the last one differing from the current value is kept.
                     if (Item.Test.Noxious != null && Item.Test.Noxious.Length > 0)
                     {
-                        Temp = Item.Test.Noxious.ToLower();
-                        if (Temp.Equals("none found") == false && Temp.Equals(Noxious.ToLower()) == false)
+                        ItemNoxious = Item.Test.Noxious.ToLower();
+                        if (ItemNoxious.Equals("none found") == false && ItemNoxious.Equals(Noxious.ToLower()) == false)
                         {
                             Noxious = Item.Test.Noxious;
                             NoxiousCount++;
@@ -814,12 +814,12 @@ namespace DravaFen
 
         string GetFieldContaining(string fieldName, ExcelWorksheet sheet)
         {
-            IEnumerable<ExcelRangeBase> cellsWithApple = from cell in sheet.Cells["A:ZZ"]
-                                                         where cell.Value is string && ((string)cell.Value).Contains(fieldName)
-                                                         select cell;
+            IEnumerable<ExcelRangeBase> matchingCells = from cell in sheet.Cells["A:ZZ"]
+                                                        where cell.Value is string && ((string)cell.Value).Contains(fieldName)
+                                                        select cell;
             string retval = "";
             int retCount = 0;
-            foreach (var cell in cellsWithApple)
+            foreach (var cell in matchingCells)
             {
                 retval += cell.Address + " ";
                 retCount++;
@@ -831,11 +831,11 @@ namespace DravaFen
 
         int GetFieldCount(string fieldName, ExcelWorksheet sheet)
         {
-            IEnumerable<ExcelRangeBase> cellsWithApple = from cell in sheet.Cells["A:ZZ"]
-                                                         where cell.Value is string && ((string)cell.Value).Contains(fieldName)
-                                                         select cell;
+            IEnumerable<ExcelRangeBase> matchingCells = from cell in sheet.Cells["A:ZZ"]
+                                                        where cell.Value is string && ((string)cell.Value).Contains(fieldName)
+                                                        select cell;
             int retCount = 0;
-            foreach (var cell in cellsWithApple)
+            foreach (var cell in matchingCells)
             {
 
                 retCount++;

@@ -43,7 +43,7 @@ namespace PriceList
                     string sqlServer = regkey.GetValue("SQL Server").ToString();
                     // Values are joined without quoting, so a ';' in any setting changes how the
                     // string parses.
-                    return "server=" + sqlServer + ";database=" + sqlDatabase + ";uid=" + sqlLogin + ";pwd=" + sqlPassword + "";
+                    return "server=" + sqlServer + ";database=" + sqlDatabase + ";uid=" + sqlLogin + ";pwd=" + sqlPassword;
                 }
             }
         }
